@@ -3,23 +3,23 @@ using System.Collections.Generic;
 
 namespace Utilities
 {
-    public sealed class ArrayFuncs
+    public static class ArrayFuncs
     {
         /// <summary>
         /// Fills the array from index 0. Ranges past the end throw IndexOutOfRangeException after
         /// the earlier bytes have been written.
         /// </summary>
-        public static void FillArrayWithByte(byte[] arrayToFill, byte fillByte)
+        public static void FillArrayWithByte(this byte[] arrayToFill, byte fillByte)
         {
             FillArrayWithByte(arrayToFill, 0, arrayToFill.Length, fillByte);
         }
 
-        public static void FillArrayWithByte(byte[] arrayToFill, int length, byte fillByte)
+        public static void FillArrayWithByte(this byte[] arrayToFill, int length, byte fillByte)
         {
             FillArrayWithByte(arrayToFill, 0, length, fillByte);
         }
 
-        public static void FillArrayWithByte(byte[] arrayToFill, int startIdx, int length, byte fillByte)
+        public static void FillArrayWithByte(this byte[] arrayToFill, int startIdx, int length, byte fillByte)
         {
             for (int i = 0; i < length; i++)
             {
@@ -27,7 +27,7 @@ namespace Utilities
             }
         }
 
-        public static void CopyArrayBytes(byte[] src, byte[] dest)
+        public static void CopyArrayBytes(this byte[] src, byte[] dest)
         {
             for (int i = 0; i < src.Length; i++)
             {
@@ -39,7 +39,7 @@ namespace Utilities
         /// Uses the same startIdx for both source and destination, so positions are copied one for
         /// one.
         /// </summary>
-        public static void CopyArrayBytes(byte[] src, byte[] dest, int startIdx, int length)
+        public static void CopyArrayBytes(this byte[] src, byte[] dest, int startIdx, int length)
         {
             for (int i = 0; i < length; i++)
             {
@@ -47,7 +47,7 @@ namespace Utilities
             }
         }
 
-        public static void CopyArrayBytes(byte[] src, int srcStartIdx, byte[] dest, int destStartIdx, int length)
+        public static void CopyArrayBytes(this byte[] src, int srcStartIdx, byte[] dest, int destStartIdx, int length)
         {
             for (int i = 0; i < length; i++)
             {
@@ -58,17 +58,17 @@ namespace Utilities
         /// <summary>
         /// Always returns a new array, including when length is 0.
         /// </summary>
-        public static byte[] DuplicateArrayBytes(byte[] src)
+        public static byte[] DuplicateArrayBytes(this byte[] src)
         {
             return (DuplicateArrayBytes(src, 0, src.Length));
         }
 
-        public static byte[] DuplicateArrayBytes(byte[] src, int length)
+        public static byte[] DuplicateArrayBytes(this byte[] src, int length)
         {
             return (DuplicateArrayBytes(src, 0, length));
         }
 
-        public static byte[] DuplicateArrayBytes(byte[] src, int srcStartIdx, int length)
+        public static byte[] DuplicateArrayBytes(this byte[] src, int srcStartIdx, int length)
         {
             byte[] newArray = new byte[length];
 
@@ -119,17 +119,17 @@ namespace Utilities
         /// Compares only dest.Length bytes. A longer src whose prefix matches still counts as
         /// equal.
         /// </summary>
-        public static bool ArrayBytesAreEqual(byte[] src, byte[] dest)
+        public static bool ArrayBytesAreEqual(this byte[] src, byte[] dest)
         {
             return (ArrayBytesAreEqual(src, dest, 0, dest.Length));
         }
 
-        public static bool ArrayBytesAreEqual(byte[] src, byte[] dest, int startIdx, int length)
+        public static bool ArrayBytesAreEqual(this byte[] src, byte[] dest, int startIdx, int length)
         {
             return (ArrayBytesAreEqual(src, startIdx, dest, startIdx, length));
         }
 
-        public static bool ArrayBytesAreEqual(byte[] src, int srcStartIdx, byte[] dest, int destStartIdx, int length)
+        public static bool ArrayBytesAreEqual(this byte[] src, int srcStartIdx, byte[] dest, int destStartIdx, int length)
         {
             bool isEqual = true;
 
