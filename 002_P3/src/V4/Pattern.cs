@@ -181,8 +181,8 @@ namespace P3.V4
                 if (index < this.LoopStart)
                 {
                     // We split the loop by adding before it so need to fix loop indices.
-                    this.LoopStart = this.LoopStart + 1;
                     this.LoopEnd = this.LoopEnd + 1;
+                    this.LoopStart = this.LoopStart + 1;
                 }
                 else if (index >= this.LoopStart && index <= this.LoopEnd)
                 {
