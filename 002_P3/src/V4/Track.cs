@@ -130,7 +130,8 @@ namespace P3.V4
 
         public Int32 PatternNum
         {
-            get { return _PatternNum; }
+            // A track left at NoPattern uses the pattern at its expected slot once that has bars.
+            get { return (_PatternNum == NoPattern && _Part.Bank.Patterns[ExpectedPatternNum].Count > 0) ? ExpectedPatternNum : _PatternNum; }
         }
 
         // Part number * 8 (8 tracks per part) + trackNum.
