@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using P3.Pkts;
 using P3.V4;
 using Xunit;
@@ -46,6 +47,15 @@ namespace Tests
 
             clone[7][2].Pattern.Add(new Bar());
             Assert.Equal(1, bank[7][2].Pattern.Count);
+
+            // A bank received with parts 0 and 2 only clones both.
+            List<Pkt> sent = bank.PacketSequence;
+            Bank gapped = new Bank(sent[0]);
+            gapped[0] = new Part(sent[1]);
+            gapped[2] = new Part(sent[3]);
+            Bank gappedClone = gapped.DeepClone();
+            Assert.Equal(2, gappedClone.Count);
+            Assert.Equal(2, gappedClone[2].PartNum);
         }
 
         [Fact]

@@ -136,9 +136,8 @@ namespace P3.V4
             Rebuild();
             Bank b = new Bank(this);
 
-            // Only copies correctly when the part numbers are 0 to Count-1; a gap makes this[i]
-            // null.
-            for (int i = 0; i < Count; i++)
+            // Copies each part under its own number, so gaps between part numbers stay gaps.
+            foreach (int i in _Parts.Keys)
             {
                 this[i].Rebuild();
                 b[i] = new Part(this[i]);
