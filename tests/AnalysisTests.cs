@@ -14,6 +14,7 @@ namespace Tests
             Bars.Fill(bank[0][0], 1, 2, 3);
             Bars.Fill(bank[5][5], 1, 2, 3);
             Bars.Fill(bank[6][0], 4);
+            bank[5][6].PastePatternAsGhostWithMove(bank[5][5]);
             Assert.Equal(7, bank.CountOfBars);
             Assert.Equal(3, bank.LengthOfLongestPattern);
             Assert.Equal(3, bank.Patterns.PopulatedCount);
@@ -24,6 +25,7 @@ namespace Tests
             Assert.True(bank.Optimize());
             Assert.True(bank[5][5].IsGhost);
             Assert.Same(bank[0][0], bank[5][5].MasterTrack);
+            Assert.Same(bank[0][0], bank[5][6].MasterTrack);    // a ghost of a repeat follows it
             Assert.Equal(4, bank.CountOfBars);
             Assert.False(bank.CanBeOptimized);
             Assert.False(bank.Optimize());

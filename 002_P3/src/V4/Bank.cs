@@ -354,7 +354,9 @@ namespace P3.V4
                                         // Verify the patterns contain the same bars...
                                         if (pat1.ComparePatternContent(pat2))
                                         {
-                                            // Do the re-assignment
+                                            // Do the re-assignment, taking B's ghosts along
+                                            foreach (Track g in bt.GhostSet)
+                                                g.Pattern = pat1;
                                             bt.Pattern = pat1;
                                             b = true;
                                         }
