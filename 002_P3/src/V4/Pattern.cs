@@ -190,6 +190,8 @@ namespace P3.V4
                     this.LoopEnd = this.LoopEnd + 1;
                 }
             }
+            else if (index < this.LoopStart)
+                this.LoopStart = this.LoopStart + 1;
 
             _Bars.Insert(index, bar);
             bar.Pattern = this;
@@ -198,8 +200,8 @@ namespace P3.V4
 
 
         /// <summary>
-        /// Loop indices are adjusted before removal. Removing the only bar in a loop can push end
-        /// below start, and the getter then corrects it.
+        /// Loop indices are adjusted before removal. Removing the only bar in a loop moves the loop
+        /// onto the bar before it, or onto the new bar 0.
         /// </summary>
         public Bar RemoveAt(Int32 index)
         {
@@ -215,10 +217,12 @@ namespace P3.V4
                 }
                 else if (index >= this.LoopStart && index <= this.LoopEnd)
                 {
-                    // We are inside the loop so shrink it.
-                    this.LoopEnd = this.LoopEnd - 1;
+                    // We are inside the loop so shrink it; a loop on bar 0 stays there.
+                    this.LoopEnd = Math.Max(this.LoopEnd - 1, 0);
                 }
             }
+            else if (index < this.LoopStart)
+                this.LoopStart = this.LoopStart - 1;
 
             bar = _Bars[index];
             _Bars.RemoveAt(index);
