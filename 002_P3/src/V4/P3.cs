@@ -17,7 +17,7 @@ namespace P3.V4
         // Allocate sixteen empty banks
         public P3()
         {
-            _Config = new Config();
+            Config = new Config();
 
             for (int i = 0; i < MaxBanksPerP3; ++i)
             {
