@@ -51,7 +51,7 @@ namespace Utilities
             string fixedHexStr = numToFix;
             if (fixedHexStr.Length < minNumOfDigits)
             {
-                fixedHexStr = BaseConversions.GetRequiredZeroes(minNumOfDigits - 1) + fixedHexStr;
+                fixedHexStr = BaseConversions.GetRequiredZeroes(minNumOfDigits) + fixedHexStr;
                 fixedHexStr = fixedHexStr.Substring(fixedHexStr.Length - minNumOfDigits, minNumOfDigits);
             }
             return (fixedHexStr);

@@ -25,14 +25,12 @@ namespace Utilities
 
             try
             {
-                FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                BinaryReader binaryReader = new BinaryReader(fileStream);
-
-                // The cast limits reads to files under 2 GB.
-                resultBytes = binaryReader.ReadBytes((int)fileStream.Length);
-
-                binaryReader.Close();
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+                using (BinaryReader binaryReader = new BinaryReader(fileStream))
+                {
+                    // The cast limits reads to files under 2 GB.
+                    resultBytes = binaryReader.ReadBytes((int)fileStream.Length);
+                }
             }
             catch
             {
