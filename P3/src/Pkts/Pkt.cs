@@ -114,8 +114,7 @@ namespace P3.Pkts
                     if (ValidationState == ValidationState.OK)
                     {
                         // Start, header, addr, [data], csum, last
-                        bytes = new byte[EncodeStartIdx + 8 +
-                        2];
+                        bytes = new byte[EncodeStartIdx + 8 + 2];
                         // Memory for encoding buffer is allocated later
                     }
                 }
@@ -138,17 +137,17 @@ namespace P3.Pkts
                         FwPktHdr.CopyArrayBytes(bytes);
                         // Index 4 is right after the four-byte firmware header. For example, an
                         // FwAck is F0 00 20 5F 10 F7, six bytes, which matches ExpecLenFwRsp.
-                        bytes[4] = 0x10;                        // Ack is 0x10
+                        bytes[FwPktTypeIdx] = (byte)PacketType.Ack;
                         break;
                     case PacketType.FwNak:
                         FwPktHdr.CopyArrayBytes(bytes);
-                        bytes[4] = 0x1E;                        // Nak is 0x1E
+                        bytes[FwPktTypeIdx] = (byte)PacketType.Nak;
                         break;
                     // These freeform and won't need to use 03 at start
                     case PacketType.FwAllOkAck:
                     case PacketType.FwBadCsumNak:
                         FwPktHdr.CopyArrayBytes(bytes);
-                        bytes[4] = (byte)pktType;
+                        bytes[FwPktTypeIdx] = (byte)pktType;
                         break;
                     default:
                         PktHdr.CopyArrayBytes(bytes);
@@ -181,13 +180,12 @@ namespace P3.Pkts
                 {
                     if (_Data == null)
                     {
-                        byte[] sem = _Bytes;
                         // Drops the checksum and the closing F7. For example, a 51-byte bank
                         // packet with start index 9 leaves 40 encoded bytes, which decode to 35.
-                        int length = sem.Length - 2 - EncodeStartIdx;
+                        int length = _Bytes.Length - 2 - EncodeStartIdx;
                         // Decoded once and cached; the Data setter replaces the cache and ReEncode
                         // writes it back into Bytes.
-                        _Data = DecodeP3Data(sem, EncodeStartIdx, length);
+                        _Data = DecodeP3Data(_Bytes, EncodeStartIdx, length);
                     }
                 }
                 else
@@ -211,7 +209,7 @@ namespace P3.Pkts
                 if (IsFwRsp)
                 {
                     // Checked first, because a six-byte firmware reply does not start with PktHdr.
-                    pktType = (PacketType)_Bytes[4];
+                    pktType = (PacketType)_Bytes[FwPktTypeIdx];
                     switch (pktType)
                     {
                         // Easier to intern these 03's then break things apart everywhere
@@ -363,7 +361,7 @@ namespace P3.Pkts
 
         protected void ValidateLength()
         {
-            bool length = false;
+            bool lengthOK = false;
 
             ValidateEncodedDataStartIdx();
             if (ValidationState == ValidationState.OK)
@@ -378,17 +376,17 @@ namespace P3.Pkts
                     {
                         if ((trueDataLen % 8) == 0)
                         {
-                            length = true;
+                            lengthOK = true;
                         }
                     }
                 }
                 else
                 {
-                    length = (_Bytes.Length == ExpectedLength);
+                    lengthOK = (_Bytes.Length == ExpectedLength);
                 }
             }
 
-            if (!length)
+            if (!lengthOK)
             {
                 ValidationState = ValidationState.BadLength;
             }
@@ -401,16 +399,14 @@ namespace P3.Pkts
             ValidateLength();
             if (ValidationState == ValidationState.OK)
             {
-                byte[] sem = _Bytes;
-
                 // The checksum covers the type and address bytes from index 7 up to the start
                 // index, as well as the decoded data.
-                byte[] part1 = sem.DuplicateArrayBytes(PktTypeIdx, EncodeStartIdx - PktTypeIdx);
+                byte[] part1 = _Bytes.DuplicateArrayBytes(PktTypeIdx, EncodeStartIdx - PktTypeIdx);
                 // Data is only decoded when ValidationState is OK; the length check above
                 // guarantees that here.
                 byte[] bytesToValidate = Data;
 
-                byte expectedCsum = sem[sem.Length - 2];
+                byte expectedCsum = _Bytes[_Bytes.Length - 2];
                 csumOK = P3CsumIsOK(expectedCsum, part1, bytesToValidate);
             }
 
@@ -425,7 +421,7 @@ namespace P3.Pkts
         /// </summary>
         private bool SetPacketCharacteristics(PacketType pktType)
         {
-            bool length = true;
+            bool knownType = true;
             switch (pktType)
             {
                 case PacketType.BankFtsV3:
@@ -512,10 +508,10 @@ namespace P3.Pkts
                     _ExpectedLength = ExpecLenFwRsp;
                     break;
                 default:
-                    length = false;
+                    knownType = false;
                     break;
             }
-            return length;
+            return knownType;
         }
 
         /// <summary>
@@ -526,8 +522,8 @@ namespace P3.Pkts
         {
             // Number of 'length' bytes = the number of 8 byte blocks
             // The 8th byte of each block holds the MSBs of the 7 bytes before it
-            int my709ByteBlocks = (length / 8);
-            int sizeDecodedBuffer = (my709ByteBlocks) * 7;
+            int numBlocks = length / 8;
+            int sizeDecodedBuffer = numBlocks * 7;
 
             byte[] decodedData = new byte[sizeDecodedBuffer];
 
@@ -536,7 +532,7 @@ namespace P3.Pkts
             byte msbByte = 0;
             byte lsbByte = 0;
 
-            for (int i = 0; i < my709ByteBlocks; i++)
+            for (int i = 0; i < numBlocks; i++)
             {
                 lsbByte = bytesToDecode[objIdx + 7];
                 for (int j = 0; j < 7; j++)
@@ -630,7 +626,6 @@ namespace P3.Pkts
             bool csumOK = false;
             try
             {
-                csumOK = false;
                 byte csumToValidate = CalcP3Csum(arraysList);
                 if (csumToValidate == expectedCsum)
                 {
