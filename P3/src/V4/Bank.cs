@@ -58,7 +58,7 @@ namespace P3.V4
             Data = new byte[EncodedDataSize];
 
             // First synthesize version number
-            Data[0] = 04;
+            Data[DOffsetVersion] = (byte)PacketVersion.V4;
 
             // Now we need to create the part objects in an empty state
             for (int i = 0; i < PartsPerBankV4; ++i)
@@ -194,7 +194,7 @@ namespace P3.V4
             }
         }
 
-        public Pkts.PacketVersion Version
+        public PacketVersion Version
         {
             get 
             {

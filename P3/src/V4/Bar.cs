@@ -18,7 +18,7 @@ namespace P3.V4
         /// </summary>
         private const int EncodedDataSize = 147;
         private const int DOffsetPatternNum = 0;
-        private const int DOffsetBarNum = 2;        // Remaining bar count
+        private const int DOffsetBarsFollowingCount = 2;
 
         private Pattern _Pattern;
 
@@ -60,7 +60,7 @@ namespace P3.V4
                 else
                 {
                     // Unassigned pattern number
-                    PatternNum = 65535;
+                    PatternNum = Track.NoPattern;
                 }
             }
         }
@@ -93,11 +93,11 @@ namespace P3.V4
         {
             get
             {
-                return this.Data[DOffsetBarNum];
+                return this.Data[DOffsetBarsFollowingCount];
             }
             set
             {
-                Data[DOffsetBarNum] = (byte)(value & 0xFF);
+                Data[DOffsetBarsFollowingCount] = (byte)(value & 0xFF);
             }
         }
 

@@ -35,7 +35,7 @@ namespace P3.V4
             : base(ArrayFuncs.StringAsBytes("F0 00 20 5F 00 50 33 30 04 06 00 00 06 11 11 00 60 02 00 18 3D 18 3D 40 " +
                 "18 3D 18 3D 18 3D 18 00 3D 18 3D 18 3D 3C 24 00 00 7F 00 00 00 00 00 00 4B F7"))
         {
-            if (this.ValidationState != global::P3.Pkts.ValidationState.OK || this.PacketType != PacketType.ConfigV4)
+            if (this.ValidationState != ValidationState.OK || this.PacketType != PacketType.ConfigV4)
             {
                 throw new Exception("Invalid image");
             }

@@ -63,7 +63,7 @@ namespace P3.V4
         {
             // The built-in image must parse as a valid part packet; otherwise construction fails
             // rather than yielding a broken part.
-            if (this.ValidationState != global::P3.Pkts.ValidationState.OK || this.PacketType != PacketType.PartV4)
+            if (this.ValidationState != ValidationState.OK || this.PacketType != PacketType.PartV4)
             {
                 throw new Exception("Invalid image");
             }
@@ -136,13 +136,9 @@ namespace P3.V4
 
         public IEnumerator<Track> GetEnumerator()
         {
-            Track track;
-            Int32 trackNum;
-            foreach (Int32 key in _Tracks.Keys)
+            foreach (Int32 trackNum in _Tracks.Keys)
             {
-                trackNum = key;
-                track = _Tracks[trackNum];
-                yield return track;
+                yield return _Tracks[trackNum];
             }
         }
 
@@ -257,14 +253,12 @@ namespace P3.V4
 
         Byte ReadTrackByte(Int32 trackNum, Int32 subOffset)
         {
-            const Int32 partHdrLen = 9;
-            return this.Data[partHdrLen + (trackNum * LenPatternHdr) + subOffset];
+            return this.Data[DOffsetTrackHdrs + (trackNum * LenPatternHdr) + subOffset];
         }
 
         void WriteTrackByte(Int32 trackNum, Int32 subOffset, Byte b)
         {
-            const Int32 partHdrLen = 9;
-            this.Data[partHdrLen + (trackNum * LenPatternHdr) + subOffset] = b;
+            this.Data[DOffsetTrackHdrs + (trackNum * LenPatternHdr) + subOffset] = b;
         }
 
         #endregion

@@ -126,13 +126,9 @@ namespace P3.V4
 
         public IEnumerator<Pattern> GetEnumerator()
         {
-            Pattern p;
-            Int32 i;
-            foreach (Int32 x in _Patterns.Keys)
+            foreach (Int32 patternNum in _Patterns.Keys)
             {
-                i = x;
-                p = _Patterns[i];
-                yield return p;
+                yield return _Patterns[patternNum];
             }
         }
 

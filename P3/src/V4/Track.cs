@@ -20,13 +20,13 @@ namespace P3.V4
         private Int32 _LoopEnd = -1;
         private Int32 _PatternNum = NoPattern;
 
-        public Track(Part part, Int32 trackNum, Int32 patternNum, Int32 loopStart, Int32 LoopEnd)
+        public Track(Part part, Int32 trackNum, Int32 patternNum, Int32 loopStart, Int32 loopEnd)
         {
             _Part = part;
             _TrackNum = trackNum;
             _PatternNum = patternNum;
             _LoopStart = loopStart;
-            _LoopEnd = LoopEnd;
+            _LoopEnd = loopEnd;
         }
 
         ~Track()
