@@ -17,8 +17,7 @@ namespace Utilities
                 {
                     hexString += " ";
                 }
-                string byteStr = ToHexString(b, minNumOfDigits);
-                hexString += byteStr;
+                hexString += ToHexString(b, minNumOfDigits);
             }
 
             return (hexString.Trim());

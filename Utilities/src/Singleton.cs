@@ -28,8 +28,7 @@ namespace Utilities
                 if (default(T) != null)
                 {
                     // It's a value type, use its default value
-                    T obj = default(T);
-                    instance = obj;
+                    instance = default(T);
                 }
                 else
                 {
