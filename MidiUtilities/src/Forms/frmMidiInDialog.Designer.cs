@@ -91,7 +91,7 @@ namespace MidiUtilities.Forms
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.Name = "frmMidiInDialog";
             this.Text = "MIDI Input Device";
-            this.Load += new System.EventHandler(this.frmInputDialog_Load);
+            this.Load += new System.EventHandler(this.frmMidiInDialog_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 

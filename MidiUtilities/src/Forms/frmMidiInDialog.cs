@@ -42,7 +42,7 @@ namespace MidiUtilities.Forms
             DialogResult = DialogResult.Cancel;
         }
 
-        private void frmInputDialog_Load(object sender, EventArgs e)
+        private void frmMidiInDialog_Load(object sender, EventArgs e)
         {
             midiInSelectorCombo1.Populate();
             // Populate runs first, so the stored id is applied to the freshly filled list.
